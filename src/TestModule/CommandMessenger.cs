@@ -126,9 +126,12 @@ namespace Tobii.EyeX.Integration.Framework.TestModule
 
         private void HandleNewCommand(TestCommand command)
         {
-            // Runs on the observer's callback thread while the worker may be dequeuing under the
-            // lock.
-            _commands.Enqueue(command);
+            // Runs on the observer's callback thread, so it enqueues under the same lock that the
+            // worker dequeues under.
+            lock (_lockObject)
+            {
+                _commands.Enqueue(command);
+            }
 
             _signalNewCommand.Set();
 
