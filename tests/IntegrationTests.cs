@@ -171,6 +171,25 @@ namespace IntegrationFramework.Tests
 
             messenger.Dispose();
             Assert.True(module.IsDisposed);
+
+            // The application disposes its messenger from a module call while the next command is
+            // on its way.
+            var quitting = new Module();
+            var quittingMessenger = StartMessenger(quitting);
+            quitting.OnClick = () =>
+            {
+                Thread.Sleep(300);
+                quittingMessenger.Dispose();
+            };
+            using (var quittingClient = NewClient("J8-quit"))
+            {
+                quittingClient.TryAddTestModule(TrayMenu);
+                quittingClient.TimeoutMilliSecondsToWaitForResponse = 100;
+                quittingClient.TryClickOnItem(TrayMenu, OpenTray);
+                quittingClient.TryClickOnItem(TrayMenu, OpenTray);
+                Assert.True(SpinWait.SpinUntil(() => quitting.IsDisposed, 5000));
+            }
+
             using (var later = NewClient("J8-later"))
             {
                 later.TimeoutMilliSecondsToWaitForResponse = 300;
@@ -224,6 +243,7 @@ namespace IntegrationFramework.Tests
         {
             public readonly List<string> Clicks = new List<string>();
             public bool IsDisposed;
+            public Action OnClick;
 
             public string TestModuleId
             {
@@ -233,6 +253,7 @@ namespace IntegrationFramework.Tests
             public void ClickItem(string item)
             {
                 Clicks.Add(item);
+                OnClick?.Invoke();
                 Act(item);
             }
 

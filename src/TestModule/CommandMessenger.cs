@@ -91,7 +91,8 @@ namespace Tobii.EyeX.Integration.Framework.TestModule
                 lock (_lockObject)
                 {
                     // Observers are unhooked before disposal so no new commands are queued during
-                    // teardown.
+                    // teardown. The event goes under the lock too, so a command that was already on
+                    // its way finds it gone instead of disposed.
                     foreach (var commandObserver in _testModuleCommandObservers)
                     {
                         commandObserver.Value.CommandReceived -= CommandObserverOnCommandReceived;
@@ -107,10 +108,10 @@ namespace Tobii.EyeX.Integration.Framework.TestModule
 
                     _testModules.Clear();
                     _commands.Clear();
-                }
 
-                _signalNewCommand?.Dispose();
-                _signalNewCommand = null;
+                    _signalNewCommand?.Dispose();
+                    _signalNewCommand = null;
+                }
 
                 _cancellationTokenSource?.Dispose();
                 _cancellationTokenSource = null;
@@ -126,15 +127,13 @@ namespace Tobii.EyeX.Integration.Framework.TestModule
 
         private void HandleNewCommand(TestCommand command)
         {
-            // Runs on the observer's callback thread, so it enqueues under the same lock that the
-            // worker dequeues under.
+            // Runs on the observer's callback thread, so it enqueues and signals under the same
+            // lock that the worker dequeues under and that Dispose releases the event under.
             lock (_lockObject)
             {
                 _commands.Enqueue(command);
+                _signalNewCommand?.Set();
             }
-
-            _signalNewCommand.Set();
-
         }
 
         private void StartCommandThread()
