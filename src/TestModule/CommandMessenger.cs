@@ -101,9 +101,9 @@ namespace Tobii.EyeX.Integration.Framework.TestModule
 
                     _testModuleCommandObservers.Clear();
 
-                    foreach (var testModuleCommandSender in _testModules)
+                    foreach (var testModule in _testModules)
                     {
-                        testModuleCommandSender.Value.Dispose();
+                        testModule.Value.Dispose();
                     }
 
                     _testModules.Clear();
