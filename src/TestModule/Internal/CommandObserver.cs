@@ -22,9 +22,7 @@ namespace Tobii.EyeX.Integration.Framework.TestModule.Internal
 
         public CommandObserver(IContext context, string testModuleId)
         {
-            // Same path as StatePaths.GetTestCommandPathForTestModule produces.
-            var commandState = StatePaths.IntegrationTestCommandPath + "." + testModuleId;
-            _commandObserver = new EngineStateObserver<TestCommand>(context, commandState);
+            _commandObserver = new EngineStateObserver<TestCommand>(context, StatePaths.GetTestCommandPathForTestModule(testModuleId));
             _commandObserver.Changed += CommandObserverOnChanged;
         }
 
