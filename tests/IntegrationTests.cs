@@ -27,10 +27,10 @@ namespace IntegrationFramework.Tests
         private static readonly string SlowItem = IntegrationIds.TrayMenu_Recalibrate;
 
         [Fact]
-        public void J1_ClientConnectsAndTellsWhenTheConnectionIsDown()
+        public void ClientConnectsAndTellsWhenTheConnectionIsDown()
         {
             var host = new Host();
-            using (var client = new IntegrationTestClient(host, "J1"))
+            using (var client = new IntegrationTestClient(host, "connect"))
             {
                 Assert.True(client.TryWaitForConnection(1000));
 
@@ -40,15 +40,15 @@ namespace IntegrationFramework.Tests
         }
 
         [Fact]
-        public void J2_AddingPingsTheModuleEachTimeAndTimesOutWhenNothingAnswers()
+        public void AddingPingsTheModuleEachTimeAndTimesOutWhenNothingAnswers()
         {
             using (StartMessenger(new Module()))
-            using (var client = NewClient("J2"))
+            using (var client = NewClient("add"))
             {
                 Assert.Equal(Result.Success, client.TryAddTestModule(TrayMenu).Result);
                 var again = client.TryAddTestModule(TrayMenu);
                 Assert.Equal(Result.Success, again.Result);
-                Assert.Equal("J2:1", again.CommandId);
+                Assert.Equal("add:1", again.CommandId);
 
                 client.TimeoutMilliSecondsToWaitForResponse = 300;
                 Assert.Equal(Result.Timeout, client.TryAddTestModule(IntegrationIds.TestModuleId_TrayPanel).Result);
@@ -56,11 +56,11 @@ namespace IntegrationFramework.Tests
         }
 
         [Fact]
-        public void J3_ClickRunsTheModuleAndMapsItsFailures()
+        public void ClickRunsTheModuleAndMapsItsFailures()
         {
             var module = new Module();
             using (StartMessenger(module))
-            using (var client = NewClient("J3"))
+            using (var client = NewClient("click"))
             {
                 client.TryAddTestModule(TrayMenu);
 
@@ -73,10 +73,10 @@ namespace IntegrationFramework.Tests
         }
 
         [Fact]
-        public void J4_StateComesBackAsResponseDataAndFailuresCarryNone()
+        public void StateComesBackAsResponseDataAndFailuresCarryNone()
         {
             using (StartMessenger(new Module()))
-            using (var client = NewClient("J4"))
+            using (var client = NewClient("state"))
             {
                 client.TryAddTestModule(TrayMenu);
 
@@ -99,32 +99,32 @@ namespace IntegrationFramework.Tests
         }
 
         [Fact]
-        public void J5_MessengerKeepsTheFirstModuleOfAnIdAndAnswersWhatItDoesNotHoldWithNotSupported()
+        public void MessengerKeepsTheFirstModuleOfAnIdAndAnswersWhatItDoesNotHoldWithNotSupported()
         {
             var first = new Module();
             var second = new Module();
             using (StartMessenger(first, second))
-            using (var client = NewClient("J5"))
+            using (var client = NewClient("serve"))
             {
                 client.TryAddTestModule(TrayMenu);
                 client.TryClickOnItem(TrayMenu, OpenTray);
                 Assert.Equal(new[] { OpenTray }, first.Clicks);
                 Assert.Empty(second.Clicks);
 
-                var unknownAction = new TestCommand { CommandId = "J5:action", TestModuleId = TrayMenu, TestAction = (TestAction)99 };
+                var unknownAction = new TestCommand { CommandId = "serve:action", TestModuleId = TrayMenu, TestAction = (TestAction)99 };
                 Assert.Equal(Result.NotSupported, WriteCommand(TrayMenu, unknownAction).Result);
 
                 var panel = IntegrationIds.TestModuleId_TrayPanel;
-                var unknownModule = new TestCommand { CommandId = "J5:module", TestModuleId = panel, TestAction = TestAction.PingTestModule };
+                var unknownModule = new TestCommand { CommandId = "serve:module", TestModuleId = panel, TestAction = TestAction.PingTestModule };
                 Assert.Equal(Result.NotSupported, WriteCommand(TrayMenu, unknownModule, panel).Result);
             }
         }
 
         [Fact]
-        public void J6_SlowModuleTimesOutAndTheClientGoesOn()
+        public void SlowModuleTimesOutAndTheClientGoesOn()
         {
             using (StartMessenger(new Module()))
-            using (var client = NewClient("J6"))
+            using (var client = NewClient("wait"))
             {
                 client.TryAddTestModule(TrayMenu);
 
@@ -134,16 +134,16 @@ namespace IntegrationFramework.Tests
                 client.TimeoutMilliSecondsToWaitForResponse = 10000;
                 var next = client.TryClickOnItem(TrayMenu, OpenTray);
                 Assert.Equal(Result.Success, next.Result);
-                Assert.Equal("J6:2", next.CommandId);
+                Assert.Equal("wait:2", next.CommandId);
             }
         }
 
         [Fact]
-        public async Task J7_ClientsSharingAModuleEachGetTheirOwnResponses()
+        public async Task ClientsSharingAModuleEachGetTheirOwnResponses()
         {
             using (StartMessenger(new Module()))
             {
-                var clients = Enumerable.Range(0, 3).Select(i => NewClient("J7-" + i)).ToList();
+                var clients = Enumerable.Range(0, 3).Select(i => NewClient("share-" + i)).ToList();
                 clients.ForEach(client => client.TryAddTestModule(TrayMenu));
                 var results = await Task.WhenAll(clients.Select(client => Task.Run(() =>
                     Enumerable.Range(0, 5).Select(n => client.TryClickOnItem(TrayMenu, OpenTray)).ToList())));
@@ -151,18 +151,18 @@ namespace IntegrationFramework.Tests
                 for (var i = 0; i < clients.Count; i++)
                 {
                     Assert.All(results[i], response => Assert.Equal(Result.Success, response.Result));
-                    Assert.Equal(Enumerable.Range(1, 5).Select(n => "J7-" + i + ":" + n), results[i].Select(response => response.CommandId));
+                    Assert.Equal(Enumerable.Range(1, 5).Select(n => "share-" + i + ":" + n), results[i].Select(response => response.CommandId));
                     clients[i].Dispose();
                 }
             }
         }
 
         [Fact]
-        public void J8_DisposingEndsTheConnectionAndTheService()
+        public void DisposingEndsTheConnectionAndTheService()
         {
             var module = new Module();
             var clientHost = new Host();
-            var client = new IntegrationTestClient(clientHost, "J8");
+            var client = new IntegrationTestClient(clientHost, "teardown");
             var messenger = StartMessenger(module);
             client.TryAddTestModule(TrayMenu);
 
@@ -181,7 +181,7 @@ namespace IntegrationFramework.Tests
                 Thread.Sleep(300);
                 quittingMessenger.Dispose();
             };
-            using (var quittingClient = NewClient("J8-quit"))
+            using (var quittingClient = NewClient("teardown-quit"))
             {
                 quittingClient.TryAddTestModule(TrayMenu);
                 quittingClient.TimeoutMilliSecondsToWaitForResponse = 100;
@@ -190,7 +190,7 @@ namespace IntegrationFramework.Tests
                 Assert.True(SpinWait.SpinUntil(() => quitting.IsDisposed, 5000));
             }
 
-            using (var later = NewClient("J8-later"))
+            using (var later = NewClient("teardown-later"))
             {
                 later.TimeoutMilliSecondsToWaitForResponse = 300;
                 Assert.Equal(Result.Timeout, later.TryAddTestModule(TrayMenu).Result);
